@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Data;
+using System.Data.Common;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 
