@@ -314,6 +314,13 @@ namespace IxroNia.Fw.Datos
                 comando.CommandTimeout = 24000; // Tiempo de espera elevado
                 if (p != null) PreparaSqlComand(comando, p, pS);
                 retorno = EjecutarConsulta(comando);
+                if (p != null && pS != null)
+                {
+                    foreach (string clave in new List<string>(pS.Keys))
+                    {
+                        pS[clave] = comando.Parameters["@P_" + clave].Value;
+                    }
+                }
             }
             return retorno;
         }
@@ -429,7 +436,7 @@ namespace IxroNia.Fw.Datos
             {
                 foreach (KeyValuePair<string, object> kvp in pS)
                 {
-                    SqlParameter myOutput = new SqlParameter("@P_" + kvp.Key, typeof(System.Object));
+                    SqlParameter myOutput = new SqlParameter("@P_" + kvp.Key, SqlDbType.Variant);
                     myOutput.Direction = System.Data.ParameterDirection.Output;
                     oCmd.Parameters.Add(myOutput);
                 }
