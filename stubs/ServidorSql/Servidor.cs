@@ -176,7 +176,7 @@ namespace ServidorSql
                 Conexion = new SqliteConnection("Data Source=" + Path.Combine(Servidor.carpeta, baseDeDatos + ".db") + ";Pooling=False");
                 Conexion.Open();
                 Conexion.CreateFunction("USER_NAME", () => usuarioActual);
-                Ejecutar("CREATE TABLE IF NOT EXISTS ServidorSql_procedimientos (nombre TEXT PRIMARY KEY COLLATE NOCASE, cuerpo TEXT)", null);
+                Ejecutar("CREATE TABLE IF NOT EXISTS ServidorSql_procedimientos (nombre TEXT PRIMARY KEY COLLATE NOCASE, cuerpo TEXT)", null).Dispose();
                 r.IngresoCorrecto(baseDeDatos);
                 return true;
             }
