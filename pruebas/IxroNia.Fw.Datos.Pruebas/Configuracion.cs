@@ -6,7 +6,7 @@ using IxroNia.Fw.Datos;
 using ServidorSql;
 using Xunit;
 
-// db guarda conexiones estáticas por hilo y una única transacción estática: las pruebas corren de a una.
+// db guarda conexiones y transacciones estáticas por hilo y un único usuario: las pruebas corren de a una.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace IxroNia.Fw.Datos.Pruebas

@@ -42,6 +42,7 @@ namespace IxroNia.Fw.Datos.Pruebas
             db.AutenticarUsuario("prueba", "Prueba.123", "RolPruebas", "Rol.123", "usuarioAplicacion", false);
             Assert.Equal("usuarioAplicacion", db.Usuario);
             Assert.Equal("RolPruebas", db.Dispara_Consulta("SELECT USER_NAME() AS Usuario").Rows[0]["Usuario"]);
+            PruebasConsultas.EnOtroHilo(() => Assert.Equal("RolPruebas", db.Dispara_Consulta("SELECT USER_NAME() AS Usuario").Rows[0]["Usuario"]));
             Assert.Throws<CapaDatosException>(() => db.AutenticarUsuario("prueba", "Prueba.123", "RolPruebas", "otra", "usuarioAplicacion", false));
         }
     }

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Threading;
 using Xunit;
 
 namespace IxroNia.Fw.Datos.Pruebas
@@ -15,6 +17,18 @@ namespace IxroNia.Fw.Datos.Pruebas
         static long Cantidad(string nombre)
         {
             return (long)db.Dispara_Consulta("SELECT COUNT(*) AS Cantidad FROM Cuenta WHERE Nombre = '" + nombre + "'").Rows[0]["Cantidad"];
+        }
+
+        /// <summary>
+        /// Ejecuta la acción en un hilo nuevo, con su propia conexión, y relanza lo que ésta lance.
+        /// </summary>
+        internal static void EnOtroHilo(Action accion)
+        {
+            Exception error = null;
+            Thread hilo = new Thread(() => { try { accion(); } catch (Exception ex) { error = ex; } });
+            hilo.Start();
+            hilo.Join();
+            if (error != null) throw error;
         }
 
         [Fact]
@@ -37,6 +51,9 @@ namespace IxroNia.Fw.Datos.Pruebas
             Assert.Equal(20.0, ((DataRow)Assert.Single(porLista.Tables[0].Rows))["Saldo"]);
             DataSet porDiccionario = db.EjecutaConsulta("CuentaPorNombre", new Dictionary<string, string> { { "Nombre", "Ana" } });
             Assert.Equal(10.0, ((DataRow)Assert.Single(porDiccionario.Tables[0].Rows))["Saldo"]);
+            ColeccionParametros simples = ColeccionParametros.ParametrosSimples("Nombre", "Beto");
+            ColeccionParametros.ParametrosSimples("Nombre", "Ana");
+            Assert.Equal(20.0, db.EjecutaConsulta("CuentaPorNombre", simples).Tables[0].Rows[0]["Saldo"]);
         }
 
         [Fact]
@@ -61,6 +78,7 @@ namespace IxroNia.Fw.Datos.Pruebas
             {
                 db.EjecutaComando("AltaCuenta", Alta("Cancelada", 1));
                 Assert.Throws<CapaDatosException>(() => new Transaccion());
+                EnOtroHilo(() => new Transaccion().ConfirmarTransaccion());
                 transaccion.CancelarTransaccion();
             }
             using (TransaccionNegocio transaccion = new TransaccionNegocio())

@@ -22,43 +22,41 @@ namespace IxroNia.Fw.Datos
             this.Add(nombreParametro2, valorParametro2);
         }
 
-        static ColeccionParametros coleccionUnica = new ColeccionParametros();
-
         /// <summary>
-        /// Agrega los valores pasados como parámetros a una collección existente y retorna a la misma.
+        /// Agrega los valores pasados como parámetros a una collección nueva y retorna a la misma.
         /// </summary>
         /// <param name="nombreParametro1">Nombre del parámetro.</param>
         /// <param name="valorParametro1">Valor del parámetro.</param>
-        /// <returns>Retoran siempre la misma collection.</returns>
+        /// <returns>Retorna una collection nueva en cada llamada.</returns>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1)
         {
-            coleccionUnica.Clear();
+            ColeccionParametros coleccionUnica = new ColeccionParametros();
             coleccionUnica.Add(nombreParametro1, valorParametro1);
             return coleccionUnica;
         }
 
         /// <summary>
-        /// Agrega los valores pasados como parámetros a una collección existente y retorna a la misma.
+        /// Agrega los valores pasados como parámetros a una collección nueva y retorna a la misma.
         /// </summary>
         /// <param name="nombreParametro1">Nombre del parámetro 1.</param>
         /// <param name="valorParametro1">Valor del parámetro 1.</param>
         /// <param name="nombreParametro2">Nombre del parámetro 2.</param>
         /// <param name="valorParametro2">Valor del parámetro 2.</param>
-        /// <returns>Retorna siempre la misma collection.</returns>
+        /// <returns>Retorna una collection nueva en cada llamada.</returns>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1, string nombreParametro2, object valorParametro2)
         {
-            coleccionUnica.Clear();
+            ColeccionParametros coleccionUnica = new ColeccionParametros();
             coleccionUnica.Add(nombreParametro1, valorParametro1);
             coleccionUnica.Add(nombreParametro2, valorParametro2);
             return coleccionUnica;
         }
 
         /// <summary>
-        /// Agrefa los valores pasados como parámetro a una colección existente y retorna a la misma.
+        /// Agrefa los valores pasados como parámetro a una colección nueva y retorna a la misma.
         /// </summary>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1, string nombreParametro2, object valorParametro2, string nombreParametro3, object valorParametro3)
         {
-            coleccionUnica.Clear();
+            ColeccionParametros coleccionUnica = new ColeccionParametros();
             coleccionUnica.Add(nombreParametro1, valorParametro1);
             coleccionUnica.Add(nombreParametro2, valorParametro2);
             coleccionUnica.Add(nombreParametro3, valorParametro3);

@@ -5,6 +5,7 @@ namespace IxroNia.Fw.Datos
 {
     public class Transaccion : IDisposable
     {
+        [ThreadStatic]
         static SqlTransaction transaccion;
 
         internal static SqlTransaction TransaccionActual

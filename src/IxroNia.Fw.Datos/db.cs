@@ -12,6 +12,7 @@ namespace IxroNia.Fw.Datos
     public static class db
     {
         static string usuario;
+        static string usuarioSql;
         static int usuarioInt;
         static string cadenaDeConexion;
         static string contrasenia;
@@ -497,26 +498,29 @@ namespace IxroNia.Fw.Datos
         /// </summary>
         public static SqlConnection ConexionActual()
         {
-            if (!conexiones.ContainsKey(System.Threading.Thread.CurrentThread))
+            lock (conexiones)
             {
-                try
+                if (!conexiones.ContainsKey(System.Threading.Thread.CurrentThread))
                 {
-                    SqlConnection nuevaConexion = new SqlConnection(CadenaDeConexion);
-                    nuevaConexion.Open();
-                    conexiones.Add(System.Threading.Thread.CurrentThread, nuevaConexion);
-
-                    if (RolAplicacion != String.Empty)
+                    try
                     {
-                        SetearRol(RolAplicacion, ContraseniaRolAplicacion, ContraseniaEncriptada);
+                        SqlConnection nuevaConexion = new SqlConnection(CadenaDeConexion);
+                        nuevaConexion.Open();
+                        conexiones.Add(System.Threading.Thread.CurrentThread, nuevaConexion);
+
+                        if (RolAplicacion != String.Empty)
+                        {
+                            SetearRol(RolAplicacion, ContraseniaRolAplicacion, ContraseniaEncriptada);
+                        }
+                    }
+                    catch (SqlException sqle)
+                    {
+                        DecidirSobreSqlException(sqle);
+                        throw sqle;
                     }
                 }
-                catch (SqlException sqle)
-                {
-                    DecidirSobreSqlException(sqle);
-                    throw sqle;
-                }
+                return conexiones[System.Threading.Thread.CurrentThread];
             }
-            return conexiones[System.Threading.Thread.CurrentThread];
         }
 
         private static void DecidirSobreSqlException(SqlException sqle)
@@ -559,7 +563,7 @@ namespace IxroNia.Fw.Datos
                 {
                     return Misc.connectionStrings("cadenaDeConexion");
                 }
-                else return cadenaDeConexion + "User ID=" + usuario + ";Password=" + contrasenia + ";";
+                else return cadenaDeConexion + "User ID=" + usuarioSql + ";Password=" + contrasenia + ";";
             }
             set
             {
@@ -570,12 +574,19 @@ namespace IxroNia.Fw.Datos
         public static void AutenticarUsuario(string pUsuario, string pContrasenia)
         {
             usuario = pUsuario;
+            usuarioSql = pUsuario;
             contrasenia = pContrasenia;
-            foreach (SqlConnection conexion in conexiones.Values)
+            lock (conexiones)
             {
-                conexion.Dispose();
+                foreach (SqlConnection conexion in conexiones.Values)
+                {
+                    lock (conexion)
+                    {
+                        conexion.Dispose();
+                    }
+                }
+                conexiones.Clear();
             }
-            conexiones.Clear();
             ConexionActual();
         }
 
