@@ -22,8 +22,7 @@ namespace IxroNia.Fw.Datos
         /// <returns>True si la cadena es un GUID</returns>
         public static bool esGUID(string parametro)
         {
-            Guid valorGuid = new Guid();
-            return Guid.TryParse(parametro, out valorGuid);
+            return Guid.TryParse(parametro, out _);
         }
     }
 }

@@ -528,7 +528,7 @@ namespace IxroNia.Fw.Datos
             switch (sqle.Number)
             {
                 case -1:
-                    throw new ServidorNoEncontradoException(sqle.Message, sqle); ;
+                    throw new ServidorNoEncontradoException(sqle.Message, sqle);
                 case 201:
                     throw new ParametroNoDefinidoException(sqle.Message, sqle);
                 case 229:

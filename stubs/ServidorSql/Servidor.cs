@@ -189,8 +189,7 @@ namespace ServidorSql
                 {
                     comando.Parameters.AddWithValue(parametro.Key, parametro.Value ?? DBNull.Value);
                 }
-                SqliteDataReader lector = comando.ExecuteReader();
-                return lector;
+                return comando.ExecuteReader();
             }
 
             void Lote(string texto, Respuesta r)
