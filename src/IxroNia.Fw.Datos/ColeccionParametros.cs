@@ -30,9 +30,9 @@ namespace IxroNia.Fw.Datos
         /// <returns>Retorna una collection nueva en cada llamada.</returns>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1)
         {
-            ColeccionParametros coleccionUnica = new ColeccionParametros();
-            coleccionUnica.Add(nombreParametro1, valorParametro1);
-            return coleccionUnica;
+            ColeccionParametros coleccion = new ColeccionParametros();
+            coleccion.Add(nombreParametro1, valorParametro1);
+            return coleccion;
         }
 
         /// <summary>
@@ -45,10 +45,10 @@ namespace IxroNia.Fw.Datos
         /// <returns>Retorna una collection nueva en cada llamada.</returns>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1, string nombreParametro2, object valorParametro2)
         {
-            ColeccionParametros coleccionUnica = new ColeccionParametros();
-            coleccionUnica.Add(nombreParametro1, valorParametro1);
-            coleccionUnica.Add(nombreParametro2, valorParametro2);
-            return coleccionUnica;
+            ColeccionParametros coleccion = new ColeccionParametros();
+            coleccion.Add(nombreParametro1, valorParametro1);
+            coleccion.Add(nombreParametro2, valorParametro2);
+            return coleccion;
         }
 
         /// <summary>
@@ -56,11 +56,11 @@ namespace IxroNia.Fw.Datos
         /// </summary>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1, string nombreParametro2, object valorParametro2, string nombreParametro3, object valorParametro3)
         {
-            ColeccionParametros coleccionUnica = new ColeccionParametros();
-            coleccionUnica.Add(nombreParametro1, valorParametro1);
-            coleccionUnica.Add(nombreParametro2, valorParametro2);
-            coleccionUnica.Add(nombreParametro3, valorParametro3);
-            return coleccionUnica;
+            ColeccionParametros coleccion = new ColeccionParametros();
+            coleccion.Add(nombreParametro1, valorParametro1);
+            coleccion.Add(nombreParametro2, valorParametro2);
+            coleccion.Add(nombreParametro3, valorParametro3);
+            return coleccion;
         }
     }
 }
