@@ -30,9 +30,7 @@ namespace IxroNia.Fw.Datos
         /// <returns>Retorna una collection nueva en cada llamada.</returns>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1)
         {
-            ColeccionParametros coleccion = new ColeccionParametros();
-            coleccion.Add(nombreParametro1, valorParametro1);
-            return coleccion;
+            return new ColeccionParametros(nombreParametro1, valorParametro1);
         }
 
         /// <summary>
@@ -45,10 +43,7 @@ namespace IxroNia.Fw.Datos
         /// <returns>Retorna una collection nueva en cada llamada.</returns>
         public static ColeccionParametros ParametrosSimples(string nombreParametro1, object valorParametro1, string nombreParametro2, object valorParametro2)
         {
-            ColeccionParametros coleccion = new ColeccionParametros();
-            coleccion.Add(nombreParametro1, valorParametro1);
-            coleccion.Add(nombreParametro2, valorParametro2);
-            return coleccion;
+            return new ColeccionParametros(nombreParametro1, valorParametro1, nombreParametro2, valorParametro2);
         }
 
         /// <summary>
